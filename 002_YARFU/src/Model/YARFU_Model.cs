@@ -15,6 +15,7 @@ using System.Windows.Forms;
 using YARFU.Properties;
 using Application = Autodesk.Revit.ApplicationServices.Application;
 using SaveOptions = Autodesk.Revit.DB.SaveOptions;
+using Settings = YARFU.Properties.Settings;
 using Visibility = System.Windows.Visibility;
 
 namespace YARFU.Model
@@ -850,7 +851,7 @@ namespace YARFU.Model
 
 
 
-        private IList<ElementId> getElement_ids_in_view(BuiltInCategory kategori, Document document, View view)
+        private IList<ElementId> getElement_ids_in_view(BuiltInCategory kategori, Document document, Autodesk.Revit.DB.View view)
         {
             IList<ElementId> ids = new List<ElementId>();
 
@@ -876,7 +877,7 @@ namespace YARFU.Model
             return fam_doc.Settings.Categories.get_Item(cat).Id;
         }
 
-        private void close_other_open(UIDocument uIDocument, View view)
+        private void close_other_open(UIDocument uIDocument, Autodesk.Revit.DB.View view)
         {
             // this is the active view when function is called:
             var active_view = uIDocument.ActiveView;
