@@ -239,6 +239,8 @@ namespace YARFU.Model
             // Enabled is recalculated on every call. It is cleared if no family passes the
             // filters, if either folder is missing, or if either path is not rooted.
             upgrade_enabled = true;
+            // The destination is chosen once a source folder exists: its browser starts there.
+            destination_enabled = Directory.Exists(source_path);
 
             families2upgrade.Clear();
 
