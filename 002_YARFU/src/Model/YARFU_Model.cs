@@ -722,6 +722,19 @@ namespace YARFU.Model
 
         void purge_unused_elements(Document fam_doc)
         {
+            using (Transaction t = new Transaction(fam_doc, "Purge unused"))
+            {
+                t.Start();
+                // Deleting an element can leave others unused, so the purge repeats until nothing
+                // unused is left.
+                ICollection<ElementId> unused = fam_doc.GetUnusedElements(new HashSet<ElementId>());
+                while (unused.Count > 0)
+                {
+                    fam_doc.Delete(unused);
+                    unused = fam_doc.GetUnusedElements(new HashSet<ElementId>());
+                }
+                t.Commit();
+            }
         }
 
         private bool is_backup_rfa(string family_file)
