@@ -688,7 +688,8 @@ namespace YARFU.Model
             System.Drawing.Bitmap bitmap = pic_creator.GetCreatedPreviewImageBitmap(temp_family_path);
 
             string image_name = image_path + ".png";
-            bitmap.Save(image_name, ImageFormat.Png);
+            using (FileStream image_file = File.Create(image_name))
+                bitmap.Save(image_file, ImageFormat.Png);
         }
 
         private void add_image_to_family(string imagepath, Document fam_doc)
