@@ -200,7 +200,7 @@ namespace YARFU.Tests
 
                 XElement reused = Host.Saved(Path.Combine(host.Destination, "Reused.rfa"));
                 Assert.Equal("8", (string)reused.Attribute("PreviewViewId"));
-                Assert.Single(reused.Elements("Element").Where(e => (string)e.Attribute("Class") == "View3D"));
+                Assert.Single(reused.Elements("Element"), e => (string)e.Attribute("Class") == "View3D");
 
                 Assert.Equal(new[] { "Door.rfa", "Door.txt", "Reused.rfa", "images" },
                     Directory.EnumerateFileSystemEntries(host.Destination).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal));

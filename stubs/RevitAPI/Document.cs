@@ -321,8 +321,6 @@ namespace Autodesk.Revit.DB
     public class FamilyType
     {
         internal XElement X;
-
-        public string Name => (string)X.Attribute("Name");
     }
 
     public class FamilyParameter

@@ -112,7 +112,6 @@ namespace Autodesk.Revit.DB
         internal Document Doc;
         internal XElement X;
 
-        public Document Document => Doc;
         public ElementId Id => new ElementId((int?)X.Attribute("Id") ?? -1);
 
         public string Name
@@ -429,7 +428,7 @@ namespace Autodesk.Revit.DB
 
         public GraphicsStyle GetGraphicsStyle(GraphicsStyleType type)
         {
-            return new GraphicsStyle { GraphicsStyleCategory = this };
+            return new GraphicsStyle();
         }
 
         public void SetLineWeight(int lineWeight, GraphicsStyleType type)
@@ -455,7 +454,6 @@ namespace Autodesk.Revit.DB
 
     public class GraphicsStyle
     {
-        public Category GraphicsStyleCategory { get; internal set; }
     }
 
     public class Color
