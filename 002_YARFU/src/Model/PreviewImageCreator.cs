@@ -1,6 +1,5 @@
 namespace YARFU.Model
 {
-    using System;
     using System.Drawing;
     using System.IO;
     using System.Text;
