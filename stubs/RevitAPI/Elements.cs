@@ -230,8 +230,6 @@ namespace Autodesk.Revit.DB
 
     public class View : Element
     {
-        private ICollection<ElementId> temporarily_hidden = new List<ElementId>();
-
         public ViewType ViewType
         {
             get
@@ -271,10 +269,9 @@ namespace Autodesk.Revit.DB
             Set("HiddenCategories", string.Join(" ", hidden));
         }
 
-        /// <summary>Temporary hiding lasts while the document is open and is not saved.</summary>
+        /// <summary>Revit saves no temporary hiding, and the stand-in draws nothing, so nothing changes.</summary>
         public void HideElementsTemporary(ICollection<ElementId> elementIdSet)
         {
-            temporarily_hidden = elementIdSet;
         }
 
         public ViewDisplayModel GetViewDisplayModel()
@@ -424,16 +421,14 @@ namespace Autodesk.Revit.DB
         public string Name { get; internal set; }
         public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
         public Color LineColor { get; set; }
-        internal int LineWeight;
-
         public GraphicsStyle GetGraphicsStyle(GraphicsStyleType type)
         {
             return new GraphicsStyle();
         }
 
+        /// <summary>The stand-in draws no lines, so nothing reads a line weight.</summary>
         public void SetLineWeight(int lineWeight, GraphicsStyleType type)
         {
-            LineWeight = lineWeight;
         }
     }
 
