@@ -215,6 +215,8 @@ namespace YARFU.Tests
             using (var host = new Host())
             {
                 host.Family(Path.Combine(host.Source, "Door.rfa"), "2022");
+                // Only ceiling plans: the floor plan choice leaves this family's preview unset.
+                host.Family(Path.Combine(host.Source, "Ceiling.rfa"), "2022", Host.Elements.Replace("'FloorPlan'", "'CeilingPlan'"));
                 var vm = host.Dialog();
                 vm.PurgeUnused = true;
 
@@ -230,6 +232,7 @@ namespace YARFU.Tests
                 XElement plan = Host.Element(Host.Saved(Path.Combine(host.Destination, "Door.rfa")), "Ref. Level");
                 Assert.Equal("1", (string)plan.Document.Root.Attribute("PreviewViewId"));
                 Assert.Equal(new[] { "10", "Fine", "4" }, new[] { "Scale", "DetailLevel", "MODEL_GRAPHICS_STYLE_IOS" }.Select(k => (string)plan.Attribute(k)));
+                Assert.Null(Host.Saved(Path.Combine(host.Destination, "Ceiling.rfa")).Attribute("PreviewViewId"));
             }
         }
 

@@ -536,6 +536,8 @@ namespace YARFU.Model
                                 }
                             }
 
+                            // a family with only ceiling plans keeps its preview unset
+                            if (plan != null)
                             using (Transaction t = new Transaction(fam_doc, "Setup View"))
                             {
                                 t.Start();
@@ -685,11 +687,12 @@ namespace YARFU.Model
         private void export_preview(string temp_family_path, string image_path)
         {
             var pic_creator = new PreviewImageCreator();
-            System.Drawing.Bitmap bitmap = pic_creator.GetCreatedPreviewImageBitmap(temp_family_path);
-
-            string image_name = image_path + ".png";
-            using (FileStream image_file = File.Create(image_name))
-                bitmap.Save(image_file, ImageFormat.Png);
+            using (System.Drawing.Bitmap bitmap = pic_creator.GetCreatedPreviewImageBitmap(temp_family_path))
+            {
+                string image_name = image_path + ".png";
+                using (FileStream image_file = File.Create(image_name))
+                    bitmap.Save(image_file, ImageFormat.Png);
+            }
         }
 
         private void add_image_to_family(string imagepath, Document fam_doc)
