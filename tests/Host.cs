@@ -67,7 +67,7 @@ namespace YARFU.Tests
         public string Family(string file, string format, string elements = Elements)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllText(file, "<Document Format='" + format + "' Category='OST_GenericModel' ActiveView='1'>" + elements + "</Document>");
+            File.WriteAllText(file, "<Document Format='" + format + "' ActiveView='1'>" + elements + "</Document>");
             return file;
         }
 

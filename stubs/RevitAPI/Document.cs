@@ -1,6 +1,6 @@
 // Stand-in for Revit's document API (RevitAPI.dll). Revit is a CAD host that can't be had here; this
 // is no rebuild of it, only what YARFU calls. A document is a file, .rfa a family and .rvt a project:
-// UTF-8 XML whose root <Document> holds the release (Format), a family's Category, the ActiveView and
+// UTF-8 XML whose root <Document> holds the release (Format), the ActiveView and
 // the PreviewViewId, with one <Element> child per element (Id, Class, Name, Category and properties)
 // and a family's <FamilyType> children. SaveAs writes it, then a blank PNG preview image.
 namespace Autodesk.Revit.DB
@@ -48,11 +48,6 @@ namespace Autodesk.Revit.DB
         public Settings Settings { get; } = new Settings();
         public FamilyManager FamilyManager => IsFamilyDocument ? new FamilyManager(this) : null;
         public View ActiveView => GetElement(new ElementId((int?)Xml.Root.Attribute("ActiveView") ?? -1)) as View;
-
-        public Family OwnerFamily
-        {
-            get { return IsFamilyDocument ? new Family { Doc = this, X = Xml.Root } : null; }
-        }
 
         public Element GetElement(ElementId id)
         {

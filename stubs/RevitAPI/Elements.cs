@@ -213,12 +213,6 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    /// <summary>The family of a family document: its root.</summary>
-    public class Family : Element
-    {
-        public Category FamilyCategory => Category;
-    }
-
     public class Grid : Element
     {
     }

@@ -22,14 +22,13 @@ namespace YARFU.Model
 {
     public class YARFU_Model : INotifyPropertyChanged
     {
-        // dX-18
         // member-variable that indicates if the reverse 3d-view is selected
         public bool reverse_3d_view = false;
-        // member-variable that indicates if the 3d-control (options & 3d-view) should be eabaled
+        // member-variable that indicates if the 3d-control (options & 3d-view) should be enabled
         public bool set3d_view_enabled = false;
         // member-variable that indicates if the "Upgrade"-Button is enabled
         public bool upgrade_enabled = false;
-        // member-variable that indicates if the "Source path"-Button is enabled
+        // member-variable that indicates if the "Destination path"-Button is enabled
         public bool destination_enabled = false;
         private Document doc;
         private UIApplication uiapp;
@@ -126,22 +125,21 @@ namespace YARFU.Model
 
         public void fill_all_families()
         {
-            // dX-12
             // start clean
             all_families = new List<Family2Upgrade>();
 
             if (Directory.Exists(source_path))
             {
                 // Get all files in the directory
-                SearchOption directory =
+                SearchOption search_option =
                     SearchOption.TopDirectoryOnly;
                 // With recursive set, families in all subfolders are listed too, and a
                 // backup-named file in any of them is skipped.
-                if (recursive == true) directory = SearchOption.AllDirectories;
-                else directory = SearchOption.TopDirectoryOnly;
+                if (recursive == true) search_option = SearchOption.AllDirectories;
+                else search_option = SearchOption.TopDirectoryOnly;
 
                 foreach (string fam in Directory.GetFiles(
-                    source_path, "*.rfa", directory))
+                    source_path, "*.rfa", search_option))
                 {
                     // check if it's a backup-platform-rfa
                     if (is_backup_rfa(fam) == false)
@@ -212,10 +210,8 @@ namespace YARFU.Model
                                 }
                             }
                         }
-                        catch (Autodesk.Revit.Exceptions.InvalidOperationException e)
+                        catch (Autodesk.Revit.Exceptions.InvalidOperationException)
                         {
-                            var errmsg = e.Message;
-
                             // create a record for data grid
                             // dim this one, because it's not compatible with this plugin
                             f.Selected = false;
@@ -402,13 +398,13 @@ namespace YARFU.Model
                 families2upgrade.Where(f => f.Selected == true && f.Selectable == true).Count() > 0)
             {
                 // remember the placeholder in ActiveView of uidoc and turn that into the active-element after all the work is done
-                List<Autodesk.Revit.DB.Element> active_view_elementids = (new FilteredElementCollector(doc, uidoc.ActiveGraphicalView.Id)).ToList();
+                List<Autodesk.Revit.DB.Element> active_view_elements = (new FilteredElementCollector(doc, uidoc.ActiveGraphicalView.Id)).ToList();
                 Element show_me = null;
-                foreach (Autodesk.Revit.DB.Element a_v_e in active_view_elementids)
+                foreach (Autodesk.Revit.DB.Element element in active_view_elements)
                 {
-                    if (a_v_e.Category != null)
+                    if (element.Category != null)
                     {
-                        show_me = a_v_e;
+                        show_me = element;
                         break;
                     }
                 }
@@ -437,7 +433,6 @@ namespace YARFU.Model
                     // set up below belong to it.
                     UIDocument familyDocument = uiapp.OpenAndActivateDocument(modelPath, open_options, false);
                     Document fam_doc = familyDocument.Document;
-                    var category = fam_doc.OwnerFamily.FamilyCategory;
 
 
 
@@ -517,21 +512,21 @@ namespace YARFU.Model
                     {
                         // use the floor plan as the preview
                         ViewPlan plan = null;
-                        IList<Element> existing_floor_plans = new FilteredElementCollector(fam_doc)
+                        IList<Element> existing_plans = new FilteredElementCollector(fam_doc)
                                 .OfCategory(BuiltInCategory.OST_Views)
                                 .OfClass(typeof(ViewPlan))
                                 .WhereElementIsNotElementType()
                                 .ToList();
-                        if (existing_floor_plans.Count > 0)
+                        if (existing_plans.Count > 0)
                         {
                             // Every floor plan overwrites the earlier choice, so the last
                             // FloorPlan in collector order becomes the preview view.
-                            foreach (ViewPlan flp in existing_floor_plans)
+                            foreach (ViewPlan view_plan in existing_plans)
                             {
-                                ViewType viewtype = flp.ViewType;
+                                ViewType viewtype = view_plan.ViewType;
                                 if (viewtype.Equals(ViewType.FloorPlan))
                                 {
-                                    plan = flp;
+                                    plan = view_plan;
                                     save_options.PreviewViewId = plan.Id;
                                 }
                             }
@@ -571,13 +566,13 @@ namespace YARFU.Model
 
                     // 2024-03-21: saving the target file now:
                     string source_dir = System.IO.Path.GetDirectoryName(source);
-                    string temp1 = System.IO.Path.GetFileNameWithoutExtension(source);
+                    string family_name = System.IO.Path.GetFileNameWithoutExtension(source);
                     // A .txt file with the family's base name, e.g. Door.txt next to Door.rfa, is
                     // copied along and overwrites any copy at the destination.
-                    string txtfile = source_dir + "\\" + temp1 + ".txt";
+                    string txtfile = source_dir + "\\" + family_name + ".txt";
                     if (File.Exists(txtfile))
                     {
-                        string target_txt = destination_path + "\\" + temp1 + ".txt";
+                        string target_txt = destination_path + "\\" + family_name + ".txt";
                         File.Copy(txtfile, target_txt, true);
                     }
 
@@ -597,7 +592,7 @@ namespace YARFU.Model
                     // works because OverwriteExistingFile is set.
                     fam_doc.SaveAs(main_mp, save_options);
 
-                    if ((export_preview_image == true))
+                    if (export_preview_image == true)
                     {
                         string temp_image_folder = destination_path + "\\" + "images" + "\\";
                         if (Directory.Exists(temp_image_folder) == false)
@@ -628,7 +623,6 @@ namespace YARFU.Model
                     try2close();
                 }
 
-                // dX-18
                 string[] backup_orphans = null;
                 // #17: cleanup folder after upgrading is done:
                 backup_orphans = Directory.GetFiles(destination_path + "\\", "*.rfa");
@@ -671,10 +665,7 @@ namespace YARFU.Model
 
             var open_options = new OpenOptions();
 
-            var dummyDocument = uiapp.OpenAndActivateDocument(dummy_mp, open_options, false);
-            Document dummy_doc = dummyDocument.Document;
-            Category dummy_category = null;
-            dummy_category = dummy_doc.OwnerFamily.FamilyCategory;
+            uiapp.OpenAndActivateDocument(dummy_mp, open_options, false);
 
 
             // select the 'show me' helper element in GUI
@@ -859,7 +850,7 @@ namespace YARFU.Model
             // The graphics combo index is zero-based and the parameter value is offset by one:
             // index 0 is written as 1, index 2 as 3.
             view.get_Parameter(BuiltInParameter.MODEL_GRAPHICS_STYLE_IOS).Set(selected_graphics_index + 1);
-            // 2024-03-28: smooth edges in 3d-view is deafult instead of standard visual style
+            // 2024-03-28: smooth edges in 3d-view is default instead of standard visual style
             var displayStyle = view.GetViewDisplayModel();
             displayStyle.SmoothEdges = true;
             view.SetViewDisplayModel(displayStyle);
@@ -896,14 +887,12 @@ namespace YARFU.Model
             return fam_doc.Settings.Categories.get_Item(cat).Id;
         }
 
-        private void close_other_open(UIDocument uIDocument, Autodesk.Revit.DB.View view)
+        private void close_other_open(UIDocument ui_document, Autodesk.Revit.DB.View view)
         {
-            // this is the active view when function is called:
-            var active_view = uIDocument.ActiveView;
             // The preview view is made active first, so closing every other UI view still leaves
             // one open view. Nothing is closed when only one view is open.
-            uIDocument.ActiveView = view;
-            ICollection<Autodesk.Revit.UI.UIView> uiViews = uIDocument.GetOpenUIViews();
+            ui_document.ActiveView = view;
+            ICollection<Autodesk.Revit.UI.UIView> uiViews = ui_document.GetOpenUIViews();
             if (uiViews.Count > 1)
             {
                 foreach (Autodesk.Revit.UI.UIView uiV in uiViews)
