@@ -35,19 +35,19 @@ namespace YARFU
             uidoc = commandData.Application.ActiveUIDocument;
             active_view = uidoc.ActiveGraphicalView;
 
-            IList<ViewSheet> selection = new List<ViewSheet>();
+            IList<ViewSheet> sheets = new List<ViewSheet>();
 
-            Selection selectedItems = uidoc.Selection;
-            if (selectedItems != null)
+            Selection selection = uidoc.Selection;
+            if (selection != null)
             {
 
                 // Only sheets are kept from the current selection; views, viewports and model
                 // elements picked alongside them are skipped silently.
-                foreach (ElementId id in selectedItems.GetElementIds())
+                foreach (ElementId id in selection.GetElementIds())
                 {
                     var element = doc.GetElement(id);
 
-                    if (element is ViewSheet) { selection.Add(element as ViewSheet); }
+                    if (element is ViewSheet) { sheets.Add(element as ViewSheet); }
 
                 }
             }
@@ -56,11 +56,11 @@ namespace YARFU
                 TaskDialog.Show("Create Legend", "Selection was null. Which is very strange.");
             }
 
-            string message_critical = "";
+            string gridslist = "";
             IList<ViewPort2Align> view_port2_aligns = new List<ViewPort2Align>();
             // One entry is added per selected sheet even when no plan viewport is found, leaving
             // Viewport, View and Grids null for that sheet.
-            foreach (ViewSheet sheet in selection)
+            foreach (ViewSheet sheet in sheets)
             {
                 ViewPort2Align element2align = new ViewPort2Align();
                 element2align.Sheet = sheet;
@@ -73,11 +73,11 @@ namespace YARFU
                     // plan views are counted.
                     if (viewplan is ViewPlan)
                     {
-                        message_critical += viewplan.Name;
+                        gridslist += viewplan.Name;
                         // Grids are collected through the plan view itself, so only grids visible
                         // in that view are counted, not every grid in the model.
                         IList<Grid> grids = Utilities.get_elements_of_category_in_view(BuiltInCategory.OST_Grids, viewplan, doc).Cast<Grid>().ToList();
-                        message_critical += " Grids: " + grids.Count.ToString() + "\n";
+                        gridslist += " Grids: " + grids.Count.ToString() + "\n";
 
         
                         element2align.Viewport = viewport_element as Viewport;
@@ -95,7 +95,7 @@ namespace YARFU
             }
             // The first line is the number of sheets selected; each following line pairs a plan
             // view name with its grid count.
-            TaskDialog.Show("R", selection.Count.ToString() + "\n" + message_critical);
+            TaskDialog.Show("R", sheets.Count.ToString() + "\n" + gridslist);
 
             return Autodesk.Revit.UI.Result.Succeeded;
         }

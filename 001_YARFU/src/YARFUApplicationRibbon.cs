@@ -36,7 +36,7 @@ namespace YARFU
             };
 
             bool createTab = true;
-            String existingOrNewTabName = "Family Management";
+            String panel_name = "Family Management";
             try
             {
                 // Revit throws InvalidOperationException when the tab already exists or the tab
@@ -58,11 +58,11 @@ namespace YARFU
             {
                 // A second Revit session or a reload reuses a panel already on the tab, so adding
                 // it twice does not throw.
-                ribbonPanel = GetOrCreateRibbonPanel(application, "Telsatra Labs", existingOrNewTabName);
+                ribbonPanel = GetOrCreateRibbonPanel(application, "Telsatra Labs", panel_name);
             }
             else
             {
-                ribbonPanel = GetOrCreateRibbonPanel(application, "", existingOrNewTabName);
+                ribbonPanel = GetOrCreateRibbonPanel(application, "", panel_name);
             }
 
             if (ribbonPanel != null)

@@ -49,11 +49,11 @@ namespace  YARFU
         {
             CategoryNameMap subcats = doc.Settings.Categories.get_Item(BuiltInCategory.OST_Lines).SubCategories;
             GraphicsStyle style = null;
-            foreach (Category dim_line in subcats)
+            foreach (Category subcat in subcats)
             {
-                if (dim_line.Name == style_name)
+                if (subcat.Name == style_name)
                 {
-                    style = dim_line.GetGraphicsStyle(GraphicsStyleType.Projection);
+                    style = subcat.GetGraphicsStyle(GraphicsStyleType.Projection);
                 }
             }
             return style;

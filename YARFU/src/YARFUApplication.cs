@@ -47,7 +47,7 @@ namespace YARFU
                 wpf_window.DataContext = YARFU_vm;
 
                 // Declare the handler that will process Esc and Close Commands
-                YARFU_vm.YARFU_Model.OnRequestClose += (s, e) => wpf_window.Dispose(); ;
+                YARFU_vm.YARFU_Model.OnRequestClose += (s, e) => wpf_window.Dispose();
                 // Open the dialog as modal window
                 wpf_window.ShowDialog();
             }

@@ -41,7 +41,6 @@ namespace YARFU
                 // Revit refuses new tabs once its tab limit is reached. In that case the panel
                 // goes on the Add-Ins tab instead.
                 telsatra_tab_exists = false;
-                // No more tabs can be created, the panel goes on the Add-Ins tab
             }
             catch (Autodesk.Revit.Exceptions.ArgumentException)
             {

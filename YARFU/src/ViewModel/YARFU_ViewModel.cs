@@ -122,10 +122,10 @@ namespace YARFU.ViewModel
             get
             {
                 // Return the name of the executing assembly (application).
-                System.Reflection.Assembly ass = Assembly.GetExecutingAssembly();
+                Assembly assembly = Assembly.GetExecutingAssembly();
 
-                string title = FileVersionInfo.GetVersionInfo(ass.Location).ProductName;
-                System.Version ver = ass.GetName().Version;
+                string title = FileVersionInfo.GetVersionInfo(assembly.Location).ProductName;
+                System.Version ver = assembly.GetName().Version;
 
                 return title + string.Format(" v{0}.{1}.{2}", ver.Major, ver.Minor, ver.Build) + " * PREVIEW DEVELOPMENT VERSION *";
             }
